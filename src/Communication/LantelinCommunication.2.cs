@@ -5,11 +5,11 @@ using System.Threading;
 using System.Windows;
 using System.IO.Ports;
 using PelviRen.Formating;
-using PelviRen.Formating.Packet;
+using static PelviRen.Formating.Packet;
 
 namespace PelviRen.Communication
 {
-    public sealed class LantelinCommunication
+    public sealed partial class LantelinCommunication
     {
         public SerialPort pat_port;
         public Message snd;

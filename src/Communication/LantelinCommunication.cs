@@ -11,14 +11,8 @@ namespace PelviRen.Communication
     /// Single shared instance holding the open port and the state of the last exchange (request
     /// type, sender, receiver); the UI reaches it only through Instance.
     /// </summary>
-    public class LantelinCommunication
+    public partial class LantelinCommunication
     {
-        public static LantelinCommunication Instance { get; private set; }
-        static LantelinCommunication()
-        {
-            Instance = new LantelinCommunication();
-        }
-
         SerialPort Port { get; set; }
 
         const int CMD_BYTES = 2;
@@ -26,11 +20,6 @@ namespace PelviRen.Communication
 
 
         public Packet.PacketType receivedMessage;
-
-        public Packet.PacketType next_message;
-
-        public Sender snd;
-        public Receiver rcv;
 
         /// <summary>
         /// Reads the current settings at the moment of creation, so later setting changes need a
@@ -85,82 +74,6 @@ namespace PelviRen.Communication
             {
                 Error("Error Occur when Closing Com Port");
             }
-        }
-
-        public bool IsPortOpen()
-        {
-            return Port != null ? Port.IsOpen : false;
-        }
-
-
-
-        /// <summary>
-        /// Send Message to COM Port and Read Incoming Message
-        /// </summary>
-        /// <param name="message">CMD Bytes</param>
-        /// <returns>Incoming Message Bytes</returns>
-        public byte[] sndWithRcv(byte[] message)
-        {
-            byte[] rcv_message;
-            // With parity enabled one extra byte is read beyond the computed reply length.
-            if (UserSetting.Instance.ComPortSetting.Parity == Parity.None)
-            {
-                rcv_message = new byte[GetRcvMessageLength(message)];
-            }
-            else
-            {
-                rcv_message = new byte[GetRcvMessageLength(message) + 1];
-            }
-
-            if (IsPortOpen())
-            {
-                try
-                {
-                    // Stale bytes from an earlier reply are dropped so the read loop starts at the
-                    // new reply.
-                    Port.DiscardInBuffer();
-                    Port.Write(message, 0, message.Length);
-                    // Reads exactly the expected count byte by byte; ReadByte blocks up to
-                    // ReadTimeout per byte.
-                    for (int i = 0; i < rcv_message.Length; i++)
-                    {
-                        rcv_message[i] = (byte)Port.ReadByte();
-                    }
-                }
-                catch (TimeoutException)
-                {
-                    Error("TimeOut");
-                    return null;
-                }
-                catch (Exception)
-                {
-                    return null;
-                }
-            }
-            return rcv_message;
-        }
-
-        /// <summary>
-        /// Validates the reply in rcv; next_message must already hold the type of the request that
-        /// was just sent.
-        /// </summary>
-        public bool DataReceived(byte[] message)
-        {
-            // A write reply carries one checksum byte more than a read reply in the length
-            // Receiver subtracts.
-            rcv = new Receiver(message, (next_message == Packet.PacketType.Read) ? CMD_BYTES : (CMD_BYTES + CHECKSUM_BYTE));
-            receivedMessage = rcv.Precheck();
-            if (receivedMessage == Packet.PacketType.Read)
-            {
-                //Precheck Data Payload Bytes Checksum and Parse Data Type
-                return rcv.IsChecksumCorrect() ? rcv.ReadingDataTypeCheck(rcv.GetData()) : false;
-            }
-            else if (receivedMessage == Packet.PacketType.Write)
-            {
-                return rcv.IsChecksumCorrect();
-            }
-            return false;
-
         }
 
         /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using PelviRen.Models;
 using Spire.Xls;
-using Spire.Xls.Core.MethodResult;
-using Spire.Xls.Core.Spreadsheet;
 
 namespace PelviRen.Documents
 {

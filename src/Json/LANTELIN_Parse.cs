@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using PelviRen.Communication;
 using PelviRen.Formating;
 using PelviRen.Models;
-using PelviRen.QR_generator;
 using PelviRen.RecordTypes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using PelviRen.UI.Common;
 
 namespace PelviRen.RecordTypes {
     /// <summary>

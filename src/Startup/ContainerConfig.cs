@@ -1,7 +1,6 @@
 using Autofac;
 using PelviRen.Startup.Command;
 using PelviRen.UI.Prototype;
-using PelviRen.UI.Common;
 
 namespace PelviRen.Startup {
     public static class ContainerConfig {

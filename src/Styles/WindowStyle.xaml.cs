@@ -1,4 +1,3 @@
-using PelviRen.UI.Common;
 using PelviRen.UI.Prototype;
 using System;
 using System.Windows;

@@ -14,7 +14,7 @@ using Microsoft.Win32;
 using PelviRen.Communication;
 using PelviRen.Csv;
 using PelviRen.Formating;
-using PelviRen.Formating.Packet;
+using static PelviRen.Formating.Packet;
 using PelviRen.Json;
 using PelviRen.MSExcel;
 using Newtonsoft.Json;

@@ -21,7 +21,6 @@ using System.ComponentModel.DataAnnotations;
 using Microsoft.Win32;
 using System.Media;
 using System.Dynamic;
-using PelviRen.Communication.Demo;
 using Newtonsoft.Json.Linq;
 using PelviRen.Csv;
 using PelviRen.Formating;

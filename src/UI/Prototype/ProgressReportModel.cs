@@ -1,11 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using Autofac;
-using DocumentFormat.OpenXml.Wordprocessing;
-using PelviRen.LANTELINData;
 using PelviRen.RecordTypes;
 using PelviRen.Startup;
-using PelviRen.UI.Common;
 using PelviRen.UI.Prototype;
 
 namespace PelviRen.UI.Prototype {
