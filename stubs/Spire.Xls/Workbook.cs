@@ -24,7 +24,7 @@ namespace Spire.Xls
     /// <summary>
     /// A workbook; a new one holds one empty sheet.
     /// </summary>
-    public class Workbook
+    public class Workbook : System.IDisposable
     {
         private XLWorkbook book = new XLWorkbook();
 
@@ -54,10 +54,7 @@ namespace Spire.Xls
         /// </summary>
         public void LoadFromFile(string fileName, ExcelVersion version)
         {
-            using (var stream = new MemoryStream(File.ReadAllBytes(fileName)))
-            {
-                book = new XLWorkbook(stream);
-            }
+            book = new XLWorkbook(new MemoryStream(File.ReadAllBytes(fileName)));
         }
 
         /// <summary>
@@ -65,10 +62,15 @@ namespace Spire.Xls
         /// </summary>
         public void SaveToFile(string fileName, ExcelVersion version)
         {
-            using (var stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+            using (var stream = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite))
             {
                 book.SaveAs(stream);
             }
+        }
+
+        public void Dispose()
+        {
+            book.Dispose();
         }
     }
 

@@ -13,6 +13,19 @@ namespace PelviRen.UI.Prototype
         public MainPage()
         {
             InitializeComponent();
+            DataContext = new MainPageViewModel();
+        }
+
+        private void Calibration_Click(object sender, RoutedEventArgs e)
+        {
+            CalibrationWindow calibrationWindow = new CalibrationWindow();
+            calibrationWindow.Show();
+        }
+
+        private void Records_Click(object sender, RoutedEventArgs e)
+        {
+            RecordsWindow recordsWindow = new RecordsWindow();
+            recordsWindow.Show();
         }
         private void DataGrid_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
