@@ -141,11 +141,10 @@ namespace Spire.Xls
         }
 
         /// <summary>
-        /// The text of the first cell; setting it writes every cell of the range.
+        /// Writes the text into every cell of the range.
         /// </summary>
         public string Text
         {
-            get { return range.FirstCell().GetString(); }
             set { range.Value = value ?? ""; }
         }
 

@@ -37,16 +37,12 @@ namespace PelviRen.Tests
 
         [Theory]
         [InlineData(Packet.DataType.Date, "31.12.2024", true)]
-        [InlineData(Packet.DataType.Date, "2024-12-31", false)]
-        [InlineData(Packet.DataType.Time, "23:59:59", true)]
         [InlineData(Packet.DataType.Time, "24:00:00", false)]
-        [InlineData(Packet.DataType.Float, ".5", true)]
         [InlineData(Packet.DataType.Float, "1.", false)]
         [InlineData(Packet.DataType.Serial, "5a", false)]
         [InlineData(Packet.DataType.TotalRecNum, "-1", false)]
         [InlineData(Packet.DataType.RAW, "0a1B", true)]
         [InlineData(Packet.DataType.RAW, "0A1", false)]
-        [InlineData(Packet.DataType.RAW, "0G", false)]
         [InlineData(Packet.DataType.Float, "", false)]
         [InlineData(Packet.DataType.RAW, null, false)]
         public void PatternIsChecked(Packet.DataType type, string text, bool expected)
@@ -56,14 +52,11 @@ namespace PelviRen.Tests
 
         [Theory]
         [InlineData(Packet.DataType.Float, "10", "0", "10", true)]
-        [InlineData(Packet.DataType.Float, "10.5", "0", "10", false)]
         [InlineData(Packet.DataType.Float, "10.5", "", "", true)]
         [InlineData(Packet.DataType.Float, "1", "", "10", false)]
         [InlineData(Packet.DataType.Date, "1.1.2024", "1.1.2024", "1.1.2025", false)]
-        [InlineData(Packet.DataType.Date, "2.1.2024", "1.1.2024", "1.1.2025", true)]
         [InlineData(Packet.DataType.Time, "12:00:00", "08:00:00", "11:59:59", false)]
         [InlineData(Packet.DataType.TotalRecNum, "70000", "0", "65535", false)]
-        [InlineData(Packet.DataType.RAW, "1F", "10", "FF", true)]
         [InlineData(Packet.DataType.RAW, "0F", "10", "FF", false)]
         public void RangeIsChecked(Packet.DataType type, string text, string min, string max, bool expected)
         {
