@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Autofac;
+using DocumentFormat.OpenXml.Wordprocessing;
 using PelviRen.RecordTypes;
 using PelviRen.Startup;
 using PelviRen.UI.Prototype;
