@@ -305,6 +305,7 @@ namespace PelviRen.Json
                             {
                                 case FactoryRecordType.DataRecType.MEAS_VAL_11:
                                 case FactoryRecordType.DataRecType.MEAS_VAL_13:
+                                case FactoryRecordType.DataRecType.RCD_MEAS_VAL:
                                 case FactoryRecordType.DataRecType.CABLE_VAL:
                                 case FactoryRecordType.DataRecType.MEAS_VAL:
                                     t.value = section.value;

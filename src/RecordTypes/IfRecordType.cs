@@ -1,7 +1,6 @@
 using System.Collections;
 
-namespace PelviRen.RecordTypes
-{
+namespace PelviRen.RecordTypes {
     /// <summary>
     /// Decoder of one stored record field. Older records are read as bit streams, LANTELIN
     /// records as byte arrays; a type supports one of the two and throws on the other.

@@ -42,9 +42,9 @@ namespace PelviRen.Tests
 
         /// <summary>
         /// Record 5 of 15.3.2024, class II, passed; Rpe 0.12 passed, Riso >300 at 500 V failed,
-        /// Ileak 0.25 passed, RCD not valid.
+        /// Ileak 0.25 passed, RCD not valid unless asked for: then 40 ms, passed.
         /// </summary>
-        static byte[] PatRecord(JsonRecord script)
+        static byte[] PatRecord(JsonRecord script, bool rcdValid = false)
         {
             var bits = new BitArray(script.pat_record.record.length * 8);
             void Put(string label, int value)
@@ -60,7 +60,7 @@ namespace PelviRen.Tests
             Put("Rpe Test Valid", 1); Put("Rpe", 12); Put("Rpe Result", 1);
             Put("Riso Test Valid", 1); Put("Riso", 300 | 2 << 9); Put("Riso Result", 0);
             Put("Ileak Test Valid", 1); Put("Ileak", 25); Put("Ileak Result", 1);
-            Put("RCD Test", 1); Put("RCD time", 40); Put("RCD Result", 1);
+            Put("RCD Test Valid", rcdValid ? 1 : 0); Put("RCD Test", 1); Put("RCD time", 40); Put("RCD Result", 1);
             var bytes = new byte[script.pat_record.record.length];
             bits.CopyTo(bytes, 0);
             return bytes;
@@ -93,8 +93,9 @@ namespace PelviRen.Tests
             Assert.Equal(new object[] { Packet.DataType.Float, 0x0100, true }, new object[] { gain.type, gain.addrInt, gain.writable });
 
             deviceId.readTb = "00001234";
-            Assert.True(JsonNetSerializer.SerializeObject(calibration, "00001234"));
             string report = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data_calibration", "Reports", "00001234.json");
+            File.Delete(report);
+            Assert.True(JsonNetSerializer.SerializeObject(calibration, "00001234"));
             Assert.Equal("00001234", JsonConvert.DeserializeObject<JsonCalibration>(File.ReadAllText(report)).pat_calibration.gui[0].group.rows[0].readTb);
         }
 
@@ -119,14 +120,18 @@ namespace PelviRen.Tests
         {
             JsonRecord script = RecordScript();
             var log = new JsonRecordsLog();
-            log.measuerements.Add(Download(script, PatRecord(script)).json);
+            log.measuerements.Add(Download(script, PatRecord(script, rcdValid: true)).json);
             log.setUpHeader("1234", "NOT_USED");
             // The validator opens "Data_records\jsonRecord.schema.json" in the working folder, a
             // path that Mono takes as one file name.
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data_records", "jsonRecord.schema.json"), "Data_records\\jsonRecord.schema.json", true);
 
+            string written = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data_records", "Logs", "1234.json");
+            File.Delete(written);
+
             Assert.True(JsonNetSerializer.SerializeRecordsToJson(log, "1234"));
-            Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data_records", "Logs", "1234.json")));
+            TestStep rcd = JsonConvert.DeserializeObject<JsonRecordsLog>(File.ReadAllText(written)).measuerements[0].test_steps.Single(t => t.name == "RCD");
+            Assert.Equal(new[] { "40", "ms", "PASS" }, new[] { rcd.value, rcd.unit, rcd.result });
 
             log.measuerements[0].record_num = null;
             Assert.False(JsonNetSerializer.SerializeRecordsToJson(log, "1234"));

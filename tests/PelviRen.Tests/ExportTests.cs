@@ -74,14 +74,23 @@ namespace PelviRen.Tests
         [Fact]
         public void RecordLogHasTheLabelsThenTheRecords()
         {
-            CsvLog.root = Path.GetTempPath();
-            CsvLog.path = Guid.NewGuid().ToString("N");
-            var order = new List<CsvOrder> { new CsvOrder { label = "Record" }, new CsvOrder { label = "Date" } };
+            string root = CsvLog.root, path = CsvLog.path;
+            try
+            {
+                CsvLog.root = Path.GetTempPath();
+                CsvLog.path = Guid.NewGuid().ToString("N");
+                var order = new List<CsvOrder> { new CsvOrder { label = "Record" }, new CsvOrder { label = "Date" } };
 
-            string file = new CsvLog().Save(order, new[] { "1,5.3.2024,", "2,6.3.2024," });
+                string file = new CsvLog().Save(order, new[] { "1,5.3.2024,", "2,6.3.2024," });
 
-            Assert.Equal(Path.Combine(CsvLog.root, CsvLog.path), Path.GetDirectoryName(file));
-            Assert.Equal(new[] { "Record,Date,", "1,5.3.2024,", "2,6.3.2024," }, File.ReadAllLines(file));
+                Assert.Equal(Path.Combine(CsvLog.root, CsvLog.path), Path.GetDirectoryName(file));
+                Assert.Equal(new[] { "Record,Date,", "1,5.3.2024,", "2,6.3.2024," }, File.ReadAllLines(file));
+            }
+            finally
+            {
+                CsvLog.root = root;
+                CsvLog.path = path;
+            }
         }
 
         [Fact]
