@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -153,6 +154,74 @@ namespace PelviRen.Tests
             Assert.Equal("Line impedance", excel.test_result.name);
             Assert.Equal(parameters, string.Join(";", excel.test_result.parametars.Select(p => p.name + "=" + p.value)));
             Assert.Equal("0.45", excel.test_result.results.Single(p => p.name == "Z").value);
+        }
+
+        /// <summary>
+        /// Bytes for a field of each record type, and the text they decode to. An RCD type byte
+        /// holds EVSE with positive polarity, so no result is dropped.
+        /// </summary>
+        static readonly Dictionary<FactoryRecordType.DataRecType, (byte[] bytes, string text)> Samples = new Dictionary<FactoryRecordType.DataRecType, (byte[], string)>
+        {
+            [FactoryRecordType.DataRecType.LANTELIN_FLOAT16_1] = (new byte[] { 123, 0 }, "12.3"),
+            [FactoryRecordType.DataRecType.LANTELIN_FLOAT8_1] = (new byte[] { 42 }, "4.2"),
+            [FactoryRecordType.DataRecType.LANTELIN_FLOAT16_NK] = (new byte[] { 0xD2, 0x04, 0x02 }, "12.34"),
+            [FactoryRecordType.DataRecType.LANTELIN_FLOAT16_NK_TEMP_PATCH] = (new byte[] { 45, 0, 0 }, "4.5"),
+            [FactoryRecordType.DataRecType.LANTELIN_FLOAT16_01] = (new byte[] { 250, 0, 1 }, "25.0"),
+            [FactoryRecordType.DataRecType.LANTELIN_STRING4] = (new byte[] { (byte)'B', (byte)'1', (byte)'6', 0 }, "B16"),
+            [FactoryRecordType.DataRecType.LANTELIN_UINT16] = (new byte[] { 16, 0 }, "16"),
+            [FactoryRecordType.DataRecType.LANTELIN_FLOAT16_012] = (new byte[] { 45, 0, 2 }, "0.45"),
+            [FactoryRecordType.DataRecType.LANTELIN_FLOAT16_NE] = (new byte[] { 40, 0, 1 }, "4.0"),
+            [FactoryRecordType.DataRecType.LANTELIN_FLOAT16_1GH] = (new byte[] { 0x0B, 0x02, 0 }, "52.3"),
+            [FactoryRecordType.DataRecType.LANTELIN_FLOAT16_N] = (new byte[] { 0xD2, 0x04, 0x81 }, ">123.4"),
+            [FactoryRecordType.DataRecType.LANTELIN_RCD_TYPE] = (new byte[] { 6 << 1 }, "EVSE"),
+            [FactoryRecordType.DataRecType.LANTELIN_RCD_POLARITY] = (new byte[] { 6 << 1 }, "pos"),
+            [FactoryRecordType.DataRecType.LANTELIN_RCD_CURRENT] = (new byte[] { 2 }, "30"),
+            [FactoryRecordType.DataRecType.LANTELIN_RCD_EVTYPE] = (new byte[] { 2 }, "RDC-MD 6mA DC"),
+            [FactoryRecordType.DataRecType.LANTELIN_RCD_ULIMIT] = (new byte[] { 1 }, "25"),
+            [FactoryRecordType.DataRecType.LANTELIN_RCD_FACTOR] = (new byte[] { 3 }, "x5"),
+            [FactoryRecordType.DataRecType.LANTELIN_FLOAT16_1G] = (new byte[] { 123, 0, 0 }, "12.3"),
+            [FactoryRecordType.DataRecType.LANTELIN_FLOAT16_U] = (new byte[] { 0xDC, 0x05, 1 }, "150.0"),
+            [FactoryRecordType.DataRecType.LANTELIN_UINT16_OL] = (new byte[] { 0x2C, 0x01, 0 }, "300"),
+        };
+
+        [Theory]
+        [InlineData(0x7F, 0, "Re")]
+        [InlineData(0x7F, 1, "Ro")]
+        [InlineData(0x80, 0, "Cont")]
+        [InlineData(0x80, 1, "LowΩ")]
+        [InlineData(0x80, 2, "LowΩ - Continuous meas. positive pol.")]
+        [InlineData(0x80, 3, "LowΩ - Continuous meas. both pol.")]
+        [InlineData(0x80, 4, "LowΩ - One shot meas. both pol.")]
+        [InlineData(0x82, 0, "Line")]
+        [InlineData(0x82, 1, "Voltage drop")]
+        [InlineData(0x82, 0x41, "Line LV")]
+        [InlineData(0x83, 0, "Loop")]
+        [InlineData(0x83, 1, "RCD")]
+        [InlineData(0x83, 2, "Rs")]
+        [InlineData(0x83, 64, "Loop LV")]
+        [InlineData(0x84, 0, "Time")]
+        [InlineData(0x84, 1, "Ramp")]
+        [InlineData(0x84, 2, "Auto")]
+        [InlineData(0x84, 3, "Uc")]
+        [InlineData(0x84, 67, "Uc LV")]
+        public void EveryTestVariantDecodesToTheValuesItWasMadeFrom(byte function, byte subfunction, string variant)
+        {
+            foreach (string version in new[] { "V1", "V2" })
+            {
+                LANTELIN_Parse parse = Parser(version);
+                Group group = parse.LantelinInputModel.record.groups.Single(g => g.function_code == function && g.subfunction_code == subfunction);
+                byte[] r = Record(function, subfunction, 3);
+                foreach (Row row in group.parametars.Concat(group.results))
+                    Samples[row.type].bytes.CopyTo(r, row.position);
+
+                parse.Set_Values(r);
+                LANTELIN_TestModel model = parse.Get_TestModel();
+
+                Assert.Equal(variant, model.SubFunction);
+                Assert.Equal(group.results.Select(row => row.name + "=" + Samples[row.type].text), model.Subresults.Select(s => s.Name + "=" + s.Value));
+                Assert.Equal(group.parametars.Select(row => row.name + "=" + Samples[row.type].text),
+                    parse.Get_Results().test_result.parametars.Select(p => p.name + "=" + p.value));
+            }
         }
 
         [Fact]
