@@ -40,6 +40,9 @@ namespace PelviRen.Certificate
         private string _type;
         private string _serial;
         private string _calibDate;
+        private string _deviceName;
+        private string _firmwareVersion;
+        private string _language;
         private string _voltageLN;
         private string _voltageLL;
         private string _freq;
@@ -87,6 +90,9 @@ namespace PelviRen.Certificate
             Type = _wrapper.Type;
             Serial = _wrapper.Serial;
             CalibDate = _wrapper.CalibDate;
+            DeviceName = _wrapper.DeviceName;
+            FirmwareVersion = _wrapper.FirmwareVersion;
+            Language = _wrapper.Language;
             VoltageLN = _wrapper.VoltageLN;
             VoltageLL = _wrapper.VoltageLL;
             Freq = _wrapper.Freq;
@@ -204,6 +210,24 @@ namespace PelviRen.Certificate
         {
             get { return _calibDate; }
             set { _calibDate = value; OnPropertyChanged(); }
+        }
+
+        public string DeviceName
+        {
+            get { return _deviceName; }
+            set { _deviceName = value; OnPropertyChanged(); }
+        }
+
+        public string FirmwareVersion
+        {
+            get { return _firmwareVersion; }
+            set { _firmwareVersion = value; OnPropertyChanged(); }
+        }
+
+        public string Language
+        {
+            get { return _language; }
+            set { _language = value; OnPropertyChanged(); }
         }
 
         public string VoltageLN

@@ -195,6 +195,30 @@ namespace PelviRen.UI.Prototype
             }
         }
 
+        public string DeviceName
+        {
+            get
+            {
+                return info.DeviceName;
+            }
+        }
+
+        public string FirmwareVersion
+        {
+            get
+            {
+                return info.InstrumentFirmwareVersion;
+            }
+        }
+
+        public string Language
+        {
+            get
+            {
+                return info.InstrumentLanguage;
+            }
+        }
+
         #endregion
 
         #region bottomPart

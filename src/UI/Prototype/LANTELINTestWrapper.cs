@@ -82,16 +82,31 @@ namespace PelviRen.UI.Prototype
         public string Customer
         {
             get { return _model.Customer; }
+            set
+            {
+                _model.Customer = value;
+                OnPropertyChanged("Customer");
+            }
         }
 
         public string Location
         {
             get { return _model.Location; }
+            set
+            {
+                _model.Location = value;
+                OnPropertyChanged("Location");
+            }
         }
 
         public string Toid
         {
             get { return _model.Toid; }
+            set
+            {
+                _model.Toid = value;
+                OnPropertyChanged("Toid");
+            }
         }
 
         public string System
