@@ -103,6 +103,9 @@ namespace PelviRen.Tests
                 Model(FactoryRecordType.FuncType.LANTELIN_VOLTAGE, "03/03/2024", "1", "2", "U L-N=230", "Rotation=---", "Freq=50.0"),
                 Model(FactoryRecordType.FuncType.LANTELIN_VOLTAGE, "01/03/2024", "2", "1", "U L-N=400", "Rotation=1-2-3", "Freq=49.9"),
                 Model(FactoryRecordType.FuncType.LANTELIN_CONT, "01/03/2024", "1", "1", "R=0.12"),
+                Model(FactoryRecordType.FuncType.LANTELIN_RCD, "01/03/2024", "1", "1", "t1+=25.0", "I+=15.0"),
+                Model(FactoryRecordType.FuncType.LANTELIN_RCD, "01/03/2024", "1", "2", "t=40.0"),
+                Model(FactoryRecordType.FuncType.LANTELIN_RCD, "01/03/2024", "2", "1", "I=18.0", "t=35.0"),
             };
             var info = new LANTELIN_InstrumentInfoModel { InstrumentBrand = "B", InstrumentType = "T", InstrumentSerialNumber = "S1", CalibrationDate = "01/01/2024" };
 
@@ -110,6 +113,8 @@ namespace PelviRen.Tests
 
             Assert.Equal(new[] { "2.50", "230", "398", "50.0", "TN/TT" }, new[] { cert.EarthResistance, cert.VoltageLN, cert.VoltageLL, cert.Freq, cert.System });
             Assert.Equal(new[] { "1 1/1 0.12", "2 1/2 ", "3 2/1 " }, cert.resultRows.Select(r => r.OrdinalNumber + " " + r.Customer + "/" + r.Toid + " " + r.Continuity));
+            // RCD Auto gives t1+ and I+, RCD Time only t, RCD Ramp I and t.
+            Assert.Equal(new[] { "25.0 15.0", "40.0 ", "35.0 18.0" }, cert.resultRows.Select(r => r.RcdTripTime + " " + r.RcdTripCurrent));
 
             // A reading with the phases rotating is taken as line to line.
             models.RemoveAt(2);

@@ -86,12 +86,12 @@ namespace PelviRen.UI.Prototype
 
         public string RcdTripTime
         {
-            get { return Reading(FactoryRecordType.FuncType.LANTELIN_RCD, "t1+"); }
+            get { string time = Reading(FactoryRecordType.FuncType.LANTELIN_RCD, "t1+"); return time != "" ? time : Reading(FactoryRecordType.FuncType.LANTELIN_RCD, "t"); }
         }
 
         public string RcdTripCurrent
         {
-            get { return Reading(FactoryRecordType.FuncType.LANTELIN_RCD, "I+"); }
+            get { string current = Reading(FactoryRecordType.FuncType.LANTELIN_RCD, "I+"); return current != "" ? current : Reading(FactoryRecordType.FuncType.LANTELIN_RCD, "I"); }
         }
 
         /// <summary>
