@@ -65,9 +65,9 @@ namespace PelviRen.Documents
             nextChar();
             worksheet.Range[column + s].Text = record.header.results[6].value;
             nextChar();
-            // The test mode cell is built from the names of header entries 7 and 8. The result
+            // The test mode cell is built from the values of header entries 7 and 8. The result
             // comes from the evaluation of entry 8.
-            worksheet.Range[column + s].Text = record.header.results[7].name + " - " + record.header.results[8].name;
+            worksheet.Range[column + s].Text = record.header.results[7].value + " - " + record.header.results[8].value;
             nextChar();
             worksheet.Range[column + s].Text = record.header.results[8].evaluation;
             nextChar();
@@ -81,14 +81,14 @@ namespace PelviRen.Documents
             worksheet.Range[startColumn.ToString() + startRow.ToString() + ":" + column.ToString() + row.ToString()].BorderInside(LineStyleType.Thin);
             worksheet.Range[startColumn.ToString() + startRow.ToString() + ":" + column.ToString() + row.ToString()].BorderAround(LineStyleType.Thick);
 
-            // An exception from saving does not reach the caller.
+            // An exception from saving reaches the caller.
             try
             {
                 workbook.SaveToFile(path, ExcelVersion.Version2016);
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
     }

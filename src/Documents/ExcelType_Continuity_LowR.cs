@@ -72,9 +72,9 @@ namespace PelviRen.Documents
             nextChar();
             worksheet.Range[column + s].Text = record.header.results[6].value;
             nextChar();
-            // The mode cell joins the names of header entries 7 and 8. The result cell uses the
+            // The mode cell joins the values of header entries 7 and 8. The result cell uses the
             // evaluation of entry 8.
-            worksheet.Range[column + s].Text = record.header.results[7].name + " - " + record.header.results[8].name;
+            worksheet.Range[column + s].Text = record.header.results[7].value + " - " + record.header.results[8].value;
             nextChar();
             worksheet.Range[column + s].Text = record.header.results[8].evaluation;
             nextChar();
@@ -92,14 +92,14 @@ namespace PelviRen.Documents
             worksheet.Range[startColumn.ToString() + startRow.ToString() + ":" + column.ToString() + row.ToString()].BorderInside(LineStyleType.Thin);
             worksheet.Range[startColumn.ToString() + startRow.ToString() + ":" + column.ToString() + row.ToString()].BorderAround(LineStyleType.Thick);
 
-            // An exception from saving is caught here and is not passed to the caller.
+            // An exception from saving is passed on to the caller.
             try
             {
                 workbook.SaveToFile(path, ExcelVersion.Version2016);
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
     }

@@ -55,6 +55,7 @@ namespace PelviRen.Documents
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

@@ -71,9 +71,9 @@ namespace PelviRen.Documents
             nextChar();
             worksheet.Range[column + s].Text = record.header.results[6].value;
             nextChar();
-            // The test mode cell joins the names of header entries 7 and 8 with " - ". The next
+            // The test mode cell joins the values of header entries 7 and 8 with " - ". The next
             // cell takes only the evaluation of entry 8.
-            worksheet.Range[column + s].Text = record.header.results[7].name + " - " + record.header.results[8].name;
+            worksheet.Range[column + s].Text = record.header.results[7].value + " - " + record.header.results[8].value;
             nextChar();
             worksheet.Range[column + s].Text = record.header.results[8].evaluation;
             nextChar();
@@ -89,15 +89,14 @@ namespace PelviRen.Documents
             worksheet.Range[startColumn.ToString() + startRow.ToString() + ":" + column.ToString() + row.ToString()].BorderInside(LineStyleType.Thin);
             worksheet.Range[startColumn.ToString() + startRow.ToString() + ":" + column.ToString() + row.ToString()].BorderAround(LineStyleType.Thick);
             
-            // The format is fixed at 2016. An exception from saving is caught here and is not
-            // passed to the caller.
+            // The format is fixed at 2016. An exception from saving is passed on to the caller.
             try
             {
                 workbook.SaveToFile(path, ExcelVersion.Version2016);
             }
             catch (Exception)
             {
-                
+                throw;
             }
         }
     }

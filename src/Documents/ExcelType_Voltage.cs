@@ -82,9 +82,9 @@ namespace PelviRen.Documents
             nextChar();
             sheet.Range[this.column.ToString() + theRow].Text = record.header.results[6].value;
             nextChar();
-            // Uses the names of results[7] and [8], not their values, and shows
-            // results[8].evaluation as the result.
-            sheet.Range[this.column.ToString() + theRow].Text = record.header.results[7].name + " - " + record.header.results[8].name;
+            // Uses the values of results[7] and [8], and shows results[8].evaluation as the
+            // result.
+            sheet.Range[this.column.ToString() + theRow].Text = record.header.results[7].value + " - " + record.header.results[8].value;
             nextChar();
             sheet.Range[this.column.ToString() + theRow].Text = record.header.results[8].evaluation;
             nextChar();
@@ -103,13 +103,14 @@ namespace PelviRen.Documents
             sheet.Range[startColumn.ToString() + startRow + ":" + this.column.ToString() + this.row].BorderInside(LineStyleType.Thin);
             sheet.Range[startColumn.ToString() + startRow + ":" + this.column.ToString() + this.row].BorderAround(LineStyleType.Thick);
 
-            // Save errors are swallowed, so a failed write gives no sign to the caller.
+            // Save errors are passed on, so a failed write reaches the caller.
             try
             {
                 workbook.SaveToFile(path, ExcelVersion.Version2013);
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }

@@ -159,6 +159,8 @@ namespace PelviRen.Tests
             document.setColumnRow('A', 1);
             document.CreateOneRecord(parse.Get_Results());
             document.Save(file);
+            // A file that cannot be written is an error, not a silent loss.
+            Assert.ThrowsAny<IOException>(() => document.Save(Path.Combine(file + ".missing", "records.xlsx")));
 
             using (XLWorkbook book = ExportTests.ReadBack(file))
             {
@@ -193,13 +195,18 @@ namespace PelviRen.Tests
         {
             LANTELIN_RecordForExcel record = HandMadeRecord(parameters, results);
             string file = ExportTests.TempFile(".xlsx");
-            switch (kind)
+            void Create(string path)
             {
-                case "Riso": new ExcelType_Riso().CreateOneRecord(record, file, 'B', 2); break;
-                case "Cont": new ExcelType_Continuity_Cont().CreateOneRecord(record, file, 'B', 2); break;
-                case "LowR": new ExcelType_Continuity_LowR().CreateOneRecord(record, file, 'B', 2); break;
-                case "Voltage": new ExcelType_Voltage().CreateOneRecord(record, file, 'B', 2); break;
+                switch (kind)
+                {
+                    case "Riso": new ExcelType_Riso().CreateOneRecord(record, path, 'B', 2); break;
+                    case "Cont": new ExcelType_Continuity_Cont().CreateOneRecord(record, path, 'B', 2); break;
+                    case "LowR": new ExcelType_Continuity_LowR().CreateOneRecord(record, path, 'B', 2); break;
+                    case "Voltage": new ExcelType_Voltage().CreateOneRecord(record, path, 'B', 2); break;
+                }
             }
+            Create(file);
+            Assert.ThrowsAny<IOException>(() => Create(Path.Combine(file + ".missing", "record.xlsx")));
 
             using (XLWorkbook book = ExportTests.ReadBack(file))
             {
@@ -207,7 +214,7 @@ namespace PelviRen.Tests
                 var names = new[] { "H0", "H1", "H2", "H6", "Test mode", "Test result" }
                     .Concat(Enumerable.Range(0, parameters).Select(i => "P" + i + " [u]"))
                     .Concat(Enumerable.Range(0, results).Select(i => "R" + i + " [u]"));
-                var values = new[] { "h0", "h1", "h2", "h6", "H7 - H8", "e8" }
+                var values = new[] { "h0", "h1", "h2", "h6", "h7 - h8", "e8" }
                     .Concat(Enumerable.Range(0, parameters).Select(i => "p" + i))
                     .Concat(Enumerable.Range(0, results).Select(i => "r" + i));
                 Assert.Equal(names, sheet.Row(2).Cells(2, 7 + parameters + results).Select(c => c.GetString()));
