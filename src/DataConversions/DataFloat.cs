@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using PelviRen.Formating;
@@ -30,8 +31,8 @@ namespace PelviRen.DataConversions
 
         public byte[] setFieldData(string strData)
         {
-            // Convert.ToSingle parses with the current culture's number format.
-            return (Packet.HexNiblleToAsciiByte(BitConverter.GetBytes(Convert.ToSingle(strData))));
+            // Parsed with a point, as checkStringPattern accepts it, whatever the current culture.
+            return (Packet.HexNiblleToAsciiByte(BitConverter.GetBytes(Convert.ToSingle(strData, CultureInfo.InvariantCulture))));
         }
 
         public byte[] setFieldType()
@@ -66,9 +67,9 @@ namespace PelviRen.DataConversions
             float data, mn, mx;
             try
             {
-                data = Convert.ToSingle(input);
-                mn = Convert.ToSingle(min);
-                mx = Convert.ToSingle(max);
+                data = Convert.ToSingle(input, CultureInfo.InvariantCulture);
+                mn = Convert.ToSingle(min, CultureInfo.InvariantCulture);
+                mx = Convert.ToSingle(max, CultureInfo.InvariantCulture);
             }
             catch
             {

@@ -37,7 +37,7 @@ namespace PelviRen.Formating
                 cmd = cmd.Concat(new byte[1] { len_byte }).ToArray();
             // Reverses the 4 address bytes, putting a little-endian int into high-byte-first
             // order.
-            Array.Reverse(cmd, 4, 4);
+            Array.Reverse(cmd, 3, 4);
 
             if (type == Packet.DataType.RAW)
                 Array.Reverse(cmd, cmd.Length - 4, 1);
@@ -79,7 +79,7 @@ namespace PelviRen.Formating
             cmd = cmd.Concat(new byte[] { (byte)Packet.PacketType.Write }).ToArray();
             cmd = cmd.Concat(new byte[1] { (byte)type }).ToArray();
             cmd = cmd.Concat(addr).ToArray();
-            Array.Reverse(cmd, 4, 4);
+            Array.Reverse(cmd, 3, 4);
 
             switch (type)
             {
@@ -130,12 +130,12 @@ namespace PelviRen.Formating
             return arr;
         }
         /// <summary>
-        /// Maps '0'-'9' and 'A'-'F'. Lowercase letters give values above 15.
+        /// Maps '0'-'9', 'A'-'F' and 'a'-'f'.
         /// </summary>
         static int GetHexVal(char hex)
         {
             int val = (int)hex;
-            int a = val - (val < 58 ? 48 : 55);
+            int a = val - (val < 58 ? 48 : val < 97 ? 55 : 87);
             return a;
         }
 

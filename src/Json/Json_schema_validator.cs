@@ -40,6 +40,7 @@ namespace PelviRen.Json
             // Read text from file
             StreamReader str = new StreamReader(jsonPath);
             string json = str.ReadToEnd();
+            str.Close();
             
             myschemaJson = json;
             return true;

@@ -94,7 +94,7 @@ namespace PelviRen.RecordTypes
         /// </summary>
         public string ToStringRealData(byte[] data, int position, string min, string max)
         {
-            UInt16 val = BitConverter.ToUInt16(data, position);
+            UInt16 val = data[position];
             string res = "NA";
             switch (val)
             {

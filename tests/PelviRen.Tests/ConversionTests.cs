@@ -37,6 +37,7 @@ namespace PelviRen.Tests
 
         [Theory]
         [InlineData(Packet.DataType.Date, "31.12.2024", true)]
+        [InlineData(Packet.DataType.Date, "31.12.20245", false)]
         [InlineData(Packet.DataType.Time, "24:00:00", false)]
         [InlineData(Packet.DataType.Float, "1.", false)]
         [InlineData(Packet.DataType.Serial, "5a", false)]
@@ -48,6 +49,14 @@ namespace PelviRen.Tests
         public void PatternIsChecked(Packet.DataType type, string text, bool expected)
         {
             Assert.Equal(expected, new WriteMsg().checkPattern(type, text));
+        }
+
+        [Fact]
+        public void FloatTakesItsPointUnderACommaCulture()
+        {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            Assert.Equal("0000C03F", Encoding.ASCII.GetString(FactoryType.CreateType(Packet.DataType.Float, 0).setFieldData("1.5")));
+            Assert.True(new WriteMsg().checkMinMax(Packet.DataType.Float, "1.5", "0.5", "2"));
         }
 
         [Theory]

@@ -74,6 +74,22 @@ namespace PelviRen.Tests
         }
 
         [Fact]
+        public void BinaryFramesPutTheAddressHighByteFirst()
+        {
+            var sender = new Sender();
+            byte[] address = BitConverter.GetBytes(0x01020304);
+
+            sender.createRead(address, Packet.DataType.Float, 0);
+            Assert.Equal("01-52-05-01-02-03-04-00-00-00-5A-03", BitConverter.ToString(sender.GetBytes()));
+            // RAW adds its length byte after the address.
+            sender.createRead(address, Packet.DataType.RAW, 16);
+            Assert.Equal("01-52-00-01-02-03-04-10-00-00-00-58-03", BitConverter.ToString(sender.GetBytes()));
+            // Hex text in either case.
+            sender.createWrite(address, Packet.DataType.Serial, "12ab");
+            Assert.Equal("01-57-01-01-02-03-04-12-AB-01-03", BitConverter.ToString(sender.GetBytes()));
+        }
+
+        [Fact]
         public void ReplyOfAnotherKindIsRefused()
         {
             com.snd = new ReadMsg();

@@ -19,6 +19,8 @@ namespace PelviRen.Tests
             // 1234 with flags 0x82: over range, two decimals.
             byte[] data = { 0xFF, 0xD2, 0x04, 0x82 };
             Assert.Equal(">12.34", FactoryRecordType.Interpret(FactoryRecordType.DataRecType.LANTELIN_FLOAT16_NK, data, 1, null, null));
+            // Rotation is a one-byte code, whatever byte follows it.
+            Assert.Equal("3-2-1", FactoryRecordType.Interpret(FactoryRecordType.DataRecType.LANTELIN_ROTATION, new byte[] { 0xFF, 2, 0x82 }, 1, null, null));
         }
 
         [Fact]
