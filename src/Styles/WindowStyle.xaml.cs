@@ -53,9 +53,8 @@ namespace PelviRen.Styles
         }
 
         /// <summary>
-        /// Collapsing then showing again when maximized, and the reverse otherwise, forces a
-        /// visibility change in both directions; the final state is Visible when maximized and
-        /// Collapsed otherwise.
+        /// Collapsing then showing again forces a visibility change in both directions; the final
+        /// state is always Visible, so a restored or minimized window stays on screen and taskbar.
         /// </summary>
         private void Window_StateChanged(object sender, EventArgs e)
         {
@@ -68,8 +67,8 @@ namespace PelviRen.Styles
             }
             else
             {
-                window.Visibility = Visibility.Visible;
                 window.Visibility = Visibility.Collapsed;
+                window.Visibility = Visibility.Visible;
             }
         }
     }

@@ -41,6 +41,7 @@ namespace PelviRen.UI
         private SerialPortWindow serialPortWindow;
         private ProgressBarWindow pbViewer;
         private Thread newWindowThread;
+        private AutoResetEvent pbViewerShown = new AutoResetEvent(false);
 
         public CalibrationWindow()
         {
@@ -97,7 +98,7 @@ namespace PelviRen.UI
                 return;
             }
             //2) load json to new data
-            string json = new StreamReader(jsonPath).ReadToEnd();
+            string json = File.ReadAllText(jsonPath);
             this.jsonFileCal = JsonConvert.DeserializeObject<JsonCalibration>(json);
             // The static list is replaced, not refilled, so ItemsSource has to be assigned again
             // below for the view to show the new file.
@@ -286,7 +287,10 @@ namespace PelviRen.UI
                 jsonFileCal.pat_calibration.file_name = "Saved calibration data for device id: " + saveFileName;
                 jsonFileCal.pat_calibration.file_version = "Saved Data";
 
-                JsonNetSerializer.SerializeObject(jsonFileCal, saveFileName);
+                if (!JsonNetSerializer.SerializeObject(jsonFileCal, saveFileName))
+                {
+                    MessageBox.Show("Error with serialization of calibration data to Json file", "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }
             }
             catch
             {
@@ -387,6 +391,8 @@ namespace PelviRen.UI
             newWindowThread.SetApartmentState(ApartmentState.STA);
             newWindowThread.IsBackground = true;
             newWindowThread.Start();
+            // Returns once the progress window exists, so closepbViewer always finds this one.
+            pbViewerShown.WaitOne();
         }
 
         private void ThreadStartingPoint()
@@ -394,6 +400,7 @@ namespace PelviRen.UI
             pbViewer = new ProgressBarWindow();
             pbViewer.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             pbViewer.Show();
+            pbViewerShown.Set();
             // Keeps this STA thread pumping messages so the progress window can paint while the UI
             // thread is blocked in serial reads and writes. This call returns only when the
             // dispatcher is shut down.

@@ -80,7 +80,8 @@ namespace PelviRen.UI
 
         /// <summary>
         /// Builds a read or write packet from the inputs, sends it, validates the reply and logs
-        /// both directions. Hex addresses go through Convert.ToInt32, so bad text throws here.
+        /// both directions. Hex addresses go through Convert.ToInt32; text it cannot convert is
+        /// reported as a format error.
         /// </summary>
         private void btnSend_Click(object sender, RoutedEventArgs e)
         {
@@ -90,40 +91,49 @@ namespace PelviRen.UI
             bool format = false;
             // The write type combo is read even in read mode; only the write branch uses it.
             Packet.DataType data_type = (PelviRen.Formating.Packet.DataType)cmbWriteDataType.SelectedItem;
-            if (rbRead.IsChecked == true)//Create Read Packet
+            // Address, length or value text that does not convert leaves format false, so the
+            // format message below is shown instead of the exception.
+            try
             {
-                LantelinCommunication.Instance.snd = new ReadMsg();
-
-                format = true;
-                // The address is parsed as hex and turned into 4 bytes in machine order; Sender
-                // then reverses them.
-                byte[] data_addr = BitConverter.GetBytes(Convert.ToInt32(tbReadAddr.Text, 16));
-                int read_len = Convert.ToInt32(tbReadLen.Text);
-                // next_message records the request type, which DataReceived and ShowData rely on.
-                LantelinCommunication.Instance.next_message = LantelinCommunication.Instance.snd.createRead(data_addr, (PelviRen.Formating.Packet.DataType)cmbReadDataType.SelectedItem, read_len);
-            }
-            else //Create Write Packet
-            {
-                LantelinCommunication.Instance.snd = new WriteMsg();
-                // format stays false only when checkPattern rejects the value, which stops the
-                // send below.
-                if (LantelinCommunication.Instance.snd.checkPattern(data_type, tbWriteData.Text))
+                if (rbRead.IsChecked == true)//Create Read Packet
                 {
+                    LantelinCommunication.Instance.snd = new ReadMsg();
+
                     format = true;
-
-                    byte[] data_addr = BitConverter.GetBytes(Convert.ToInt32(tbWriteAddr.Text, 16));
-                    LantelinCommunication.Instance.next_message = LantelinCommunication.Instance.snd.createWrite(data_addr, (PelviRen.Formating.Packet.DataType)cmbWriteDataType.SelectedItem, tbWriteData.Text);
-
+                    // The address is parsed as hex and turned into 4 bytes in machine order; Sender
+                    // then reverses them.
+                    byte[] data_addr = BitConverter.GetBytes(Convert.ToInt32(tbReadAddr.Text, 16));
+                    int read_len = Convert.ToInt32(tbReadLen.Text);
+                    // next_message records the request type, which DataReceived and ShowData rely on.
+                    LantelinCommunication.Instance.next_message = LantelinCommunication.Instance.snd.createRead(data_addr, (PelviRen.Formating.Packet.DataType)cmbReadDataType.SelectedItem, read_len);
                 }
-                else
+                else //Create Write Packet
                 {
-                    format = false;
+                    LantelinCommunication.Instance.snd = new WriteMsg();
+                    // format stays false when checkPattern rejects the value, or when the catch
+                    // below takes a conversion error; either stops the send below.
+                    if (LantelinCommunication.Instance.snd.checkPattern(data_type, tbWriteData.Text))
+                    {
+                        format = true;
 
-                    //Focus and Select Write Data TextBox
-                    tbWriteData.Focus();
-                    tbWriteData.SelectionStart = 0;
-                    tbWriteData.SelectionLength = tbWriteData.Text.Length;
+                        byte[] data_addr = BitConverter.GetBytes(Convert.ToInt32(tbWriteAddr.Text, 16));
+                        LantelinCommunication.Instance.next_message = LantelinCommunication.Instance.snd.createWrite(data_addr, (PelviRen.Formating.Packet.DataType)cmbWriteDataType.SelectedItem, tbWriteData.Text);
+
+                    }
+                    else
+                    {
+                        format = false;
+
+                        //Focus and Select Write Data TextBox
+                        tbWriteData.Focus();
+                        tbWriteData.SelectionStart = 0;
+                        tbWriteData.SelectionLength = tbWriteData.Text.Length;
+                    }
                 }
+            }
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException || ex is ArgumentException)
+            {
+                format = false;
             }
 
             if (LantelinCommunication.Instance.IsPortOpen())

@@ -78,6 +78,7 @@ namespace PelviRen.UI
 
         private ProgressBarWindow pbViewer;
         private Thread newWindowThread;
+        private AutoResetEvent pbViewerShown = new AutoResetEvent(false);
 
         /// <summary>
         /// Record layout must load before anything reads record or excelorder, and the calibration
@@ -193,16 +194,16 @@ namespace PelviRen.UI
         {
             if (!File.Exists(jsonPath))
             {
-                // Returning here leaves jsonFileRec and record null, so a later download throws on
-                // record.total_rec_num_address.
+                // Returning here leaves jsonFileRec and record null, so a later download is
+                // refused.
                 MessageBox.Show("File not found: " + json_Record_script_Path, "Info", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
             try
             {
-                // The reader is never disposed, so the file handle stays open until finalisation.
                 TextReader reader = new StreamReader(jsonPath);
                 var responseString = reader.ReadToEnd();
+                reader.Close();
                 this.jsonFileRec = JsonConvert.DeserializeObject<JsonRecord>(responseString);
 
                 this.tbFileName.Text = "Json file name: " + jsonFileRec.pat_record.file_name;
@@ -227,6 +228,7 @@ namespace PelviRen.UI
             // constructor.
             TextReader reader = new StreamReader(jsonPath);
             var responseString = reader.ReadToEnd();
+            reader.Close();
             this.jsonFileCal = JsonConvert.DeserializeObject<JsonCalibration>(responseString);
 
             this.guiList = jsonFileCal.pat_calibration.gui;
@@ -282,8 +284,8 @@ namespace PelviRen.UI
         }
 
         /// <summary>
-        /// Records that fail to read leave null entries in csvStrArray and recordsForExcel, and the
-        /// copy loop below then throws on recordsForExcel[i].section.
+        /// Records that fail to read leave null entries in csvStrArray and entries without
+        /// sections in recordsForExcel; the copy loop below leaves their Excel rows empty.
         /// </summary>
         private void getAllRecords()
         {
@@ -343,6 +345,8 @@ namespace PelviRen.UI
 
             for (int i = 0; i < this.recordsForExcel.Length; i++)
             {
+                if (this.recordsForExcel[i].section == null)
+                    continue;
                 for (int j = 0; j < this.recordsForExcel[i].section.Length; j++)
                 {
                     this.excelStrArray[i, j] = this.recordsForExcel[i].section[j].value;
@@ -357,6 +361,11 @@ namespace PelviRen.UI
 
         private void ButtonLoadJson_Click(object sender, RoutedEventArgs e)
         {
+            if (this.record == null)
+            {
+                MessageBox.Show("Error in Json file " + json_Record_script_Path, "Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
             // The count is read before anything else; zero stops the download and keeps the Excel
             // button state unchanged.
             this.numOfRecords = this.getNumOfRec();
@@ -463,11 +472,17 @@ namespace PelviRen.UI
             // The template path is resolved against the application folder, so the setting must be
             // relative.
             Excel excel = new Excel(AppDomain.CurrentDomain.BaseDirectory + template_Eng_Path, 1);
-            excel.SaveRecordListFast(path, excelStrArray, excel_Red_Color_Flag);
-            // If saving throws, Dispose and closing the progress window are skipped, and the
-            // exception goes to Button_Click's message box.
-            excel.Dispose();
-            this.closepbViewer(this.pbViewer);
+            try
+            {
+                excel.SaveRecordListFast(path, excelStrArray, excel_Red_Color_Flag);
+            }
+            finally
+            {
+                // If saving throws, the workbook is still disposed and the progress window
+                // closed, and the exception goes to Button_Click's message box.
+                excel.Dispose();
+                this.closepbViewer(this.pbViewer);
+            }
 
             MessageBox.Show("File " + path + " saved!", "Saved");
         }
@@ -485,12 +500,13 @@ namespace PelviRen.UI
             this.newWindowThread.SetApartmentState(ApartmentState.STA);
             this.newWindowThread.IsBackground = true;
             this.newWindowThread.Start();
+            // Returns once the progress window exists, so closepbViewer always finds this one.
+            this.pbViewerShown.WaitOne();
         }
 
         private void ThreadStartingPoint(String title)
         {
-            // pbViewer is assigned on the new thread; closepbViewer can run before this and find
-            // it null or a previous window.
+            // pbViewer is assigned on the new thread; launchPbViewerThread waits until it is shown.
             pbViewer = new ProgressBarWindow();
             pbViewer.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             pbViewer.Title = title;
@@ -498,6 +514,7 @@ namespace PelviRen.UI
             // Dispatcher.Run keeps this thread alive to serve the window until the thread is
             // aborted.
             pbViewer.Show();
+            this.pbViewerShown.Set();
             //start the Dispatcher processing
             Dispatcher.Run();
         }

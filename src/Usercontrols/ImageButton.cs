@@ -9,14 +9,14 @@ namespace PelviRen.Usercontrols
 
         public Uri ImageUri
         {
-            get { return (Uri)GetValue(ImageProperty); }
-            set { SetValue(ImageProperty, value); }
+            get { return (Uri)GetValue(ImageUriProperty); }
+            set { SetValue(ImageUriProperty, value); }
         }
 
         /// <summary>
         /// AffectsRender redraws the button whenever the image Uri changes.
         /// </summary>
-        public static readonly DependencyProperty ImageProperty = DependencyProperty.Register("Image", typeof(Uri), typeof(ImageButton), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+        public static readonly DependencyProperty ImageUriProperty = DependencyProperty.Register("ImageUri", typeof(Uri), typeof(ImageButton), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
 
         /// <summary>
         /// Points the default style key at ImageButton, so its own theme style is looked up instead

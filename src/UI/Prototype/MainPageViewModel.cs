@@ -459,8 +459,8 @@ namespace PelviRen.UI.Prototype
         }
         /// <summary>
         /// Falls back to English when no file exists. English is also the field's default value, so
-        /// loading English does not run the setter. In that case the culture is not set and the
-        /// file is not rewritten.
+        /// loading English does not run the setter and the file is not rewritten; the culture is
+        /// set below either way.
         /// </summary>
         public void LoadJson()
         {
@@ -480,6 +480,7 @@ namespace PelviRen.UI.Prototype
             }
 
             SelectedLanguage = selectedLanguage;
+            SetLanguage();
         }
 
         #endregion
@@ -661,9 +662,12 @@ namespace PelviRen.UI.Prototype
             set
             {
                 _isAllChecked = value;
-                for (int i = 0; i < _lantelinRecords.Count; i++)
+                if (_lantelinRecords != null)
                 {
-                    _lantelinRecords[i].IsChecked = _isAllChecked;
+                    for (int i = 0; i < _lantelinRecords.Count; i++)
+                    {
+                        _lantelinRecords[i].IsChecked = _isAllChecked;
+                    }
                 }
                 OnPropertyChanged(nameof(IsAllChecked));
             }
@@ -988,7 +992,9 @@ namespace PelviRen.UI.Prototype
                 FillModels();
                 IsLoading = false;
                 ProgressValue = 0;
-                Status = ConnectionStatus.Connected;
+                // A failed exchange has already set ReadyToConnect, which stays.
+                if (Status == ConnectionStatus.TransferInProgress)
+                    Status = ConnectionStatus.Connected;
             }
             else
             {
