@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -84,7 +85,7 @@ namespace PelviRen.Formating
             switch (type)
             {
                 case Packet.DataType.Float:
-                    cmd = cmd.Concat(BitConverter.GetBytes(float.Parse(value))).ToArray();
+                    cmd = cmd.Concat(BitConverter.GetBytes(float.Parse(value, CultureInfo.InvariantCulture))).ToArray();
                     break;
                 // Only the characters before the first '.' are sent, each shifted up by 10.
                 case Packet.DataType.Date:

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Text;
+using System.Threading;
 using PelviRen.Communication;
 using PelviRen.Formating;
 using Xunit;
@@ -87,6 +89,10 @@ namespace PelviRen.Tests
             // Hex text in either case.
             sender.createWrite(address, Packet.DataType.Serial, "12ab");
             Assert.Equal("01-57-01-01-02-03-04-12-AB-01-03", BitConverter.ToString(sender.GetBytes()));
+            // A float is written with its point under a comma culture too.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            sender.createWrite(address, Packet.DataType.Float, "1.5");
+            Assert.Equal("01-57-05-01-02-03-04-00-00-C0-3F-01-03", BitConverter.ToString(sender.GetBytes()));
         }
 
         [Fact]
