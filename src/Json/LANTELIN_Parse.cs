@@ -133,19 +133,19 @@ namespace PelviRen.Json
                     // interpreted with that type.
                     switch (Read_function)
                     {
-                        case 0x7F:
+                        case (int)FactoryRecordType.FuncType.LANTELIN_EARTH_RES:
                             fnHeader = FactoryRecordType.DataRecType.LANTELIN_RPE_SUBFUNCTION;
                             break;
-                        case 0x80:
+                        case (int)FactoryRecordType.FuncType.LANTELIN_CONT:
                             fnHeader = FactoryRecordType.DataRecType.LANTELIN_CONT_SUBFUNCTION;
                             break;
-                        case 0x82:
+                        case (int)FactoryRecordType.FuncType.LANTELIN_LINE:
                             fnHeader = FactoryRecordType.DataRecType.LANTELIN_LINE_SUBFUNCTION;
                             break;
-                        case 0x83:
+                        case (int)FactoryRecordType.FuncType.LANTELIN_LOOP:
                             fnHeader = FactoryRecordType.DataRecType.LANTELIN_LOOP_SUBFUNCTION;
                             break;
-                        case 0x84:
+                        case (int)FactoryRecordType.FuncType.LANTELIN_RCD:
                             fnHeader = FactoryRecordType.DataRecType.LANTELIN_RCD_SUBFUNCTION;
                             break;
                     }
@@ -247,14 +247,14 @@ namespace PelviRen.Json
                         // Time and Current. FixLineLoopTypeOffAndCustom applies the same rules to
                         // the database model.
                         if (
-                           (LantelinInputModel.record.groups[i].function_code == 0x82 || LantelinInputModel.record.groups[i].function_code == 0x83) // line// loop
+                           (LantelinInputModel.record.groups[i].function_code == (int)FactoryRecordType.FuncType.LANTELIN_LINE || LantelinInputModel.record.groups[i].function_code == (int)FactoryRecordType.FuncType.LANTELIN_LOOP)
                            && LantelinInputModel.record.groups[i].parametars[0].name == "Type"
                            && LantelinInputModel.record.groups[i].parametars[0].value == "off"
                            && (row.name == "Time" || row.name == "Current" || row.name == "Limit")
                         )
                             continue;
 
-                        if ((LantelinInputModel.record.groups[i].function_code == 0x82 || LantelinInputModel.record.groups[i].function_code == 0x83) // line// loop
+                        if ((LantelinInputModel.record.groups[i].function_code == (int)FactoryRecordType.FuncType.LANTELIN_LINE || LantelinInputModel.record.groups[i].function_code == (int)FactoryRecordType.FuncType.LANTELIN_LOOP)
                             && LantelinInputModel.record.groups[i].parametars[0].name == "Type"
                             && LantelinInputModel.record.groups[i].parametars[0].value == "custom"
                             && (row.name == "Time" || row.name == "Current")
@@ -393,8 +393,8 @@ namespace PelviRen.Json
 
         private static void FixRcdAutoResults(LANTELIN_TestModel testRecord, int functionCode, int subfunctionCode)
         {
-            // For RCD subfunction 2, the DC results only apply when Type is EVSE.
-            if(functionCode == 0x84 && subfunctionCode == 2)
+            // For RCD Auto, the DC results only apply when Type is EVSE.
+            if(functionCode == (int)FactoryRecordType.FuncType.LANTELIN_RCD && subfunctionCode == (int)LANTELIN_Type_RCD_Subfunction.Type.OPT_RCDAUTO)
             {
                 ParameterModel type = testRecord.Parameters.Where(o => o.Name == "Type")
                                                             .FirstOrDefault();
@@ -410,10 +410,10 @@ namespace PelviRen.Json
 
         private static void FixRcdResults(LANTELIN_TestModel testRecord, int functionCode, int subfunctionCode)
         {
-            // Applies to RCD except subfunction 0x43, and to loop subfunction 2. For EVSE, the
-            // "RCD EV Type" value and unit replace Current, so both parameters must exist in the
-            // layout.
-            if((functionCode == 0x84 && subfunctionCode != 0x43) || (functionCode == 0x83 && subfunctionCode == 2))
+            // Applies to RCD except Uc LV, and to loop Rs. For EVSE, the "RCD EV Type" value and
+            // unit replace Current, so both parameters must exist in the layout.
+            if((functionCode == (int)FactoryRecordType.FuncType.LANTELIN_RCD && subfunctionCode != (int)LANTELIN_Type_RCD_Subfunction.Type.OPT_RCDUCLV)
+                || (functionCode == (int)FactoryRecordType.FuncType.LANTELIN_LOOP && subfunctionCode == (int)LANTELIN_Type_Loop_Subfunction.Type.OPT_LOOPRS))
             {
                 ParameterModel type = testRecord.Parameters.Where(o => o.Name == "Type")
                                             .FirstOrDefault();
@@ -440,7 +440,7 @@ namespace PelviRen.Json
 
         private static void FixLineLoopTypeOffAndCustom(LANTELIN_TestModel testRecord, int functionCode)
         {
-            if (functionCode == 0x82 || functionCode == 0x83)
+            if (functionCode == (int)FactoryRecordType.FuncType.LANTELIN_LINE || functionCode == (int)FactoryRecordType.FuncType.LANTELIN_LOOP)
             {
                 ParameterModel type = testRecord.Parameters.Where(o => o.Name == "Type")
                                                             .FirstOrDefault();

@@ -1016,25 +1016,25 @@ namespace PelviRen.RecordTypes
             string res = "NA";
             switch (data[position])
             {
-                case 0x7F:
+                case (int)FactoryRecordType.FuncType.LANTELIN_EARTH_RES:
                     res = "Earth resistance";
                     break;
-                case 0x80:
+                case (int)FactoryRecordType.FuncType.LANTELIN_CONT:
                     res = "Continuity";
                     break;
-                case 0x81:
+                case (int)FactoryRecordType.FuncType.LANTELIN_RISO:
                     res = "R insulation";
                     break;
-                case 0x82:
+                case (int)FactoryRecordType.FuncType.LANTELIN_LINE:
                     res = "Line impedance";
                     break;
-                case 0x83:
+                case (int)FactoryRecordType.FuncType.LANTELIN_LOOP:
                     res = "Loop impedance";
                     break;
-                case 0x84:
+                case (int)FactoryRecordType.FuncType.LANTELIN_RCD:
                     res = "RCD";
                     break;
-                case 0x85:
+                case (int)FactoryRecordType.FuncType.LANTELIN_VOLTAGE:
                     res = "Voltage";
                     break;
             }

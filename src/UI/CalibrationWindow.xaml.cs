@@ -208,10 +208,9 @@ namespace PelviRen.UI
             else if(readWrite == "read")
             {
                 int def = 0;
-                // Only rows of type 0 send their default as an integer argument to the read
-                // request; every other type sends 0. Convert.ToInt32 throws if that default is not
-                // numeric.
-                if ((int)(selectedRow.type) == 0)
+                // Only RAW rows send their default as an integer argument to the read request;
+                // every other type sends 0. Convert.ToInt32 throws if that default is not numeric.
+                if (selectedRow.type == Packet.DataType.RAW)
                 {
                     def = Convert.ToInt32(selectedRow.@default);
                 }
