@@ -111,9 +111,7 @@ namespace PelviRen.DataConversions
             // months: (\d|0\d|1[012])\.
             // year: (20\d\d|21[01]\d|212[0-7]), the years that 7 bits above 2000 hold
             string pattern = @"^(\d|[012]\d|3[01])\.(\d|0\d|1[012])\.(20\d\d|21[01]\d|212[0-7])$";
-            Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
             Match m = Regex.Match(text, pattern);
-            var v = m.Value;
             return m.Success;
         }
 

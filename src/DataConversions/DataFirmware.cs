@@ -49,9 +49,7 @@ namespace PelviRen.DataConversions
 
             // The pattern is not anchored, so a number anywhere in the text is enough for a match.
             string pattern = @"([+-]?)\s*(?:(?:(?:[^.([{]?(\d+))|(\d+\.\d+(?!\w+)))(?!\w+|\.))(?![([{])";
-            Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
             Match m = Regex.Match(text, pattern);
-            var v = m.Value;
             return m.Success;
         }
 

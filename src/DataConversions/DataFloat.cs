@@ -50,9 +50,7 @@ namespace PelviRen.DataConversions
             // Allows an optional sign and digits, plus a point only when a digit follows. For
             // example, "-1.25" and ".5" match, but "1." does not.
             string pattern = @"^([+-]?)\d*(\.(?=\d))?\d*$";
-            Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
             Match m = Regex.Match(text, pattern);
-            var v = m.Value;
             return m.Success;
         }
 

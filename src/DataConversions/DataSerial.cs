@@ -47,9 +47,7 @@ namespace PelviRen.DataConversions
             }
             // A minus sign is allowed because the value is signed.
             string pattern = @"^([+-]?)\d+$";
-            Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
             Match m = Regex.Match(text, pattern);
-            var v = m.Value;
             return m.Success;
         }
 

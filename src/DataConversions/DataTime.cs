@@ -126,9 +126,7 @@ namespace PelviRen.DataConversions
             // ":"
             // seconds: [0-5]{0,1}[0-9]
             string pattern = @"^(?:(?:[0-1]{0,1}[0-9])|(?:2[0-3])):[0-5]{0,1}[0-9]:[0-5]{0,1}[0-9]$";
-            Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
             Match m = Regex.Match(text, pattern);
-            var v = m.Value;
             return m.Success;
         }
 

@@ -53,9 +53,7 @@ namespace PelviRen.DataConversions
             // Only digits with an optional leading plus are accepted. The size of the value is
             // checked later by conversion.
             string pattern = @"^([+]?)\d+$";
-            Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
             Match m = Regex.Match(text, pattern);
-            var v = m.Value;
             return m.Success;
         }
 

@@ -14,9 +14,9 @@ namespace PelviRen.DataConversions
         }
         internal static IfType CreateType(int type)
         {
-            // Clears bit 15 of the low 16 bits. For example, 0x8005 gives 0x0005. The result is
-            // used only as the DataRAW argument.
-            int newType = (short)((short)type & 0x7FFF);
+            // Keeps the low 15 bits, clearing bit 15. For example, 0x8005 gives 0x0005. The result
+            // is used only as the DataRAW argument.
+            int newType = type & 0x7FFF;
 
             // The switch tests the unmasked code, so a known code with bit 15 set ends up in
             // DataRAW.

@@ -64,7 +64,7 @@ namespace PelviRen.Formating
             }
 
             int sum = 0;
-            bytes.ForEach(b => sum += (int)b);
+            bytes.ForEach(b => sum += b);
             byte[] HexValue = BitConverter.GetBytes(sum);
             return HexValue;
         }

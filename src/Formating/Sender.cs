@@ -135,7 +135,7 @@ namespace PelviRen.Formating
         /// </summary>
         static int GetHexVal(char hex)
         {
-            int val = (int)hex;
+            int val = hex;
             int a = val - (val < 58 ? 48 : val < 97 ? 55 : 87);
             return a;
         }
@@ -161,7 +161,7 @@ namespace PelviRen.Formating
             }
 
             int sum = 0;
-            bytes.ForEach(b => sum += (int)b);
+            bytes.ForEach(b => sum += b);
             byte[] checksum = BitConverter.GetBytes(sum);
 
             Array.Reverse(checksum);

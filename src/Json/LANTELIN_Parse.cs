@@ -654,7 +654,6 @@ namespace PelviRen.Json
                 string Rcv_End = " #p"; // #p is used when you receive datam when data is not equal to requested length It makes communication interactive
                 byte[] Rcv_Header = System.Text.Encoding.ASCII.GetBytes(Rcv_Begin + Rcv_Len + Rcv_End);
 
-                string x = System.Text.Encoding.ASCII.GetString(Send_ASCIIdata);
                 byte[] recBuf = LantelinCommunication.Instance.CY_SndWithRcv(Send_ASCIIdata, Rcv_Header);
                 if (recBuf != null)
                 {
@@ -706,7 +705,6 @@ namespace PelviRen.Json
                 {
                     byte[] buffer = LantelinCommunication.Instance.snd.GetBytes();
 
-                    string x = System.Text.Encoding.ASCII.GetString(buffer);
                     byte[] recBuf = LantelinCommunication.Instance.sndWithRcv(buffer);
                     if (recBuf != null)
                     {

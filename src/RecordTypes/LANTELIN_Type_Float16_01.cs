@@ -32,9 +32,9 @@ namespace PelviRen.RecordTypes {
                 // Over-range drops the decimal from 100.0 up: 1234 gives ">123", and 999 gives
                 // ">99.9".
                 if (valInt >= 1000) {
-                    return retVal + ((int)(valInt / 10)).ToString();
+                    return retVal + (valInt / 10).ToString();
                 } else {
-                    return retVal + ((float)(val / 10.0f)).ToString("F1");
+                    return retVal + (val / 10.0f).ToString("F1");
                 }
             }
 

@@ -18,10 +18,8 @@ namespace PelviRen.RecordTypes {
             byte dPimask = 0x1f;
             decPointInt = (uint)decPoint & dPimask;
 
-            byte minmask = 0x80;
             string decOper = "NA";
 
-            byte denomOpermask = 0x20;
             string minus_string = "NA";
             decOper = "";
             minus_string = "";

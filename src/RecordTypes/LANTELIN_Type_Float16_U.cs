@@ -26,7 +26,7 @@ namespace PelviRen.RecordTypes {
 
             string decOper = "NA";
             string minus_string = "NA";
-            byte denomOpermask = (byte)0x60;
+            byte denomOpermask = 0x60;
             uint denomOper = ((uint) decPoint & denomOpermask) >> 5;
 
             // Example: value 1234 with 2 decimals gives 1234 / 100, shown as "12.34".

@@ -100,10 +100,10 @@ namespace PelviRen.UI
         /// </summary>
         private void btnOpen_Click(object sender, RoutedEventArgs e)
         {
-            Boolean a;
-            a = LantelinCommunication.Instance.IsPortOpen();
-            if (!a) a = LantelinCommunication.Instance.openPort(this.cmbCom.Text);
-            if (a)
+            Boolean res;
+            res = LantelinCommunication.Instance.IsPortOpen();
+            if (!res) res = LantelinCommunication.Instance.openPort(this.cmbCom.Text);
+            if (res)
             {
                 this.btnOpen.IsEnabled = false;
                 this.btnRescan.IsEnabled = false;
@@ -118,9 +118,9 @@ namespace PelviRen.UI
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
-            Boolean a;
-            a = LantelinCommunication.Instance.closePort();
-            if (a)
+            Boolean res;
+            res = LantelinCommunication.Instance.closePort();
+            if (res)
             {
                 this.btnOpen.IsEnabled = true;
                 this.btnRescan.IsEnabled = true;
@@ -415,8 +415,6 @@ namespace PelviRen.UI
         /// </summary>
         private Boolean SendAndReceive()
         {
-            Boolean flag;
-
             if (LantelinCommunication.Instance.IsPortOpen())
             {
                 byte[] packet = LantelinCommunication.Instance.snd.GetBytes();
@@ -424,8 +422,7 @@ namespace PelviRen.UI
 
                 if (rec_packet != null)
                 {
-                    flag = LantelinCommunication.Instance.DataReceived(rec_packet);
-                    if (flag)
+                    if (LantelinCommunication.Instance.DataReceived(rec_packet))
                         return true;
                     else
                     {

@@ -24,8 +24,6 @@ using System.Dynamic;
 using Newtonsoft.Json.Linq;
 using PelviRen.Csv;
 using PelviRen.Formating;
-using System.ComponentModel;
-using System.Collections.ObjectModel;
 using PelviRen.Json;
 
 namespace PelviRen.UI.Prototype
