@@ -283,10 +283,10 @@ namespace PelviRen.Communication
             {
                 // A valid reply is accepted only if its address bytes and data type match the
                 // request in snd.
-                bool AddressIsEquel = snd.GetAddress().SequenceEqual(rcv.GetAddress());
-                bool DataTypeIsEquel = snd.GetDataType() == rcv.GetDataType();
+                bool AddressIsEqual = snd.GetAddress().SequenceEqual(rcv.GetAddress());
+                bool DataTypeIsEqual = snd.GetDataType() == rcv.GetDataType();
 
-                if (AddressIsEquel && DataTypeIsEquel)
+                if (AddressIsEqual && DataTypeIsEqual)
                 {
                     check = true;
                 }

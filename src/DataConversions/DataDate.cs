@@ -91,11 +91,11 @@ namespace PelviRen.DataConversions
             month = m;
             year = y;
 
-            return (Packet.HexNiblleToAsciiByte(BitConverter.GetBytes((short)date)));
+            return (Packet.HexNibbleToAsciiByte(BitConverter.GetBytes((short)date)));
         }
         public byte[] setFieldType()
         {
-            return Packet.HexNiblleToAsciiByte(BitConverter.GetBytes((short)PelviRen.Formating.Packet.DataType.Date));
+            return Packet.HexNibbleToAsciiByte(BitConverter.GetBytes((short)PelviRen.Formating.Packet.DataType.Date));
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace PelviRen.DataConversions
 
         public byte[] setFieldType()
         {
-            return (Packet.HexNiblleToAsciiByte(BitConverter.GetBytes((short)PelviRen.Formating.Packet.DataType.Firmware)));
+            return (Packet.HexNibbleToAsciiByte(BitConverter.GetBytes((short)PelviRen.Formating.Packet.DataType.Firmware)));
         }
 
         public bool checkStringPattern(string text)

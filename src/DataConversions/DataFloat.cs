@@ -32,12 +32,12 @@ namespace PelviRen.DataConversions
         public byte[] setFieldData(string strData)
         {
             // Parsed with a point, as checkStringPattern accepts it, whatever the current culture.
-            return (Packet.HexNiblleToAsciiByte(BitConverter.GetBytes(Convert.ToSingle(strData, CultureInfo.InvariantCulture))));
+            return (Packet.HexNibbleToAsciiByte(BitConverter.GetBytes(Convert.ToSingle(strData, CultureInfo.InvariantCulture))));
         }
 
         public byte[] setFieldType()
         {
-            return (Packet.HexNiblleToAsciiByte(BitConverter.GetBytes((short)Formating.Packet.DataType.Float)));
+            return (Packet.HexNibbleToAsciiByte(BitConverter.GetBytes((short)Formating.Packet.DataType.Float)));
         }
 
         public bool checkStringPattern(string text)

@@ -33,7 +33,7 @@ namespace PelviRen.DataConversions
 
         public string ToStringRealData(byte[] data)
         {
-            return Encoding.ASCII.GetString(Packet.HexNiblleToAsciiByte((byte[])getRealData(data)));
+            return Encoding.ASCII.GetString(Packet.HexNibbleToAsciiByte((byte[])getRealData(data)));
         }
 
         /// <summary>
@@ -41,12 +41,12 @@ namespace PelviRen.DataConversions
         /// </summary>
         public byte[] setFieldData(string strData)
         {
-            return Packet.HexNiblleToAsciiByte(Packet.HexStringToBytes(strData));
+            return Packet.HexNibbleToAsciiByte(Packet.HexStringToBytes(strData));
         }
 
         public byte[] setFieldType()
         {
-            return Packet.HexNiblleToAsciiByte(BitConverter.GetBytes((short)(len | 0x8000)));
+            return Packet.HexNibbleToAsciiByte(BitConverter.GetBytes((short)(len | 0x8000)));
         }
 
         /// <summary>

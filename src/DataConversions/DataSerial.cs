@@ -26,12 +26,12 @@ namespace PelviRen.DataConversions
         public byte[] setFieldData(string strData)
         {
             // Convert.ToInt32 throws for values outside the Int32 range.
-            return (Packet.HexNiblleToAsciiByte(BitConverter.GetBytes(Convert.ToInt32(strData)))); 
+            return (Packet.HexNibbleToAsciiByte(BitConverter.GetBytes(Convert.ToInt32(strData)))); 
         }
 
         public byte[] setFieldType()
         {
-            return (Packet.HexNiblleToAsciiByte(BitConverter.GetBytes((short)Formating.Packet.DataType.Serial)));
+            return (Packet.HexNibbleToAsciiByte(BitConverter.GetBytes((short)Formating.Packet.DataType.Serial)));
         }
 
         public string ToStringRealData(byte[] data)

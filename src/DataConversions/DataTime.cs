@@ -102,12 +102,12 @@ namespace PelviRen.DataConversions
             minute = m;
             second = s;
 
-            return (Packet.HexNiblleToAsciiByte(BitConverter.GetBytes(time)));
+            return (Packet.HexNibbleToAsciiByte(BitConverter.GetBytes(time)));
         }
 
         public byte[] setFieldType()
         {
-            return (Packet.HexNiblleToAsciiByte(BitConverter.GetBytes((short)PelviRen.Formating.Packet.DataType.Time)));
+            return (Packet.HexNibbleToAsciiByte(BitConverter.GetBytes((short)PelviRen.Formating.Packet.DataType.Time)));
         }
 
         /// <summary>

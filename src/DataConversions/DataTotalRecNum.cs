@@ -30,12 +30,12 @@ namespace PelviRen.DataConversions
         public byte[] setFieldData(string strData)
         {
             // Convert.ToUInt16 throws for text outside 0 to 65535 or for text that is not numeric.
-            return (Packet.HexNiblleToAsciiByte(BitConverter.GetBytes(Convert.ToUInt16(strData)))); 
+            return (Packet.HexNibbleToAsciiByte(BitConverter.GetBytes(Convert.ToUInt16(strData)))); 
         }
 
         public byte[] setFieldType()
         {
-            return (Packet.HexNiblleToAsciiByte(BitConverter.GetBytes((short)Packet.DataType.TotalRecNum)));
+            return (Packet.HexNibbleToAsciiByte(BitConverter.GetBytes((short)Packet.DataType.TotalRecNum)));
         }
 
         public string ToStringRealData(byte[] data)

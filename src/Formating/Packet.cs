@@ -246,7 +246,7 @@ namespace PelviRen.Formating
             // checksum text "2301".
             var x = BitConverter.GetBytes((short)sum);  
             
-            return HexNiblleToAsciiByte(x);
+            return HexNibbleToAsciiByte(x);
         }
 
         public void insertChecksum ()
@@ -254,7 +254,7 @@ namespace PelviRen.Formating
             Array.Copy(calcChecksum(), checksum, checksum.Length);
         }
 
-        public bool checkCheksum()
+        public bool checkChecksum()
         {
             bool isOk = true;
             byte[] calcedChk = calcChecksum();
@@ -278,7 +278,7 @@ namespace PelviRen.Formating
         /// </summary>
         public byte[] calcLength()
         {
-            return HexNiblleToAsciiByte(BitConverter.GetBytes(data.Length / 2));
+            return HexNibbleToAsciiByte(BitConverter.GetBytes(data.Length / 2));
         }
 
         public byte[] getBytes ()
@@ -414,7 +414,7 @@ namespace PelviRen.Formating
         /// to ASCII byte array
         /// </summary>
         /// <param name="input">Data to convert</param>
-        public static byte[] HexNiblleToAsciiByte(byte[] input)
+        public static byte[] HexNibbleToAsciiByte(byte[] input)
         {
             // Example: {0x1A, 0x2B} becomes "1A2B", which is 4 upper-case ASCII bytes. The output
             // is always twice the input length.
@@ -425,7 +425,7 @@ namespace PelviRen.Formating
 
 
         /// <summary>
-        /// Reverse of HexNiblleToAsciiByte: "1A2B" gives {0x1A, 0x2B}. An odd length or a non-hex
+        /// Reverse of HexNibbleToAsciiByte: "1A2B" gives {0x1A, 0x2B}. An odd length or a non-hex
         /// character throws.
         /// </summary>
         public static byte[] AsciiByteToHexNibble(byte[] input)

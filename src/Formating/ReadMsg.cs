@@ -16,7 +16,7 @@ namespace PelviRen.Formating
         {            
             // The address arrives as binary and is sent as ASCII hex. For example, {0x00, 0x00,
             // 0x10, 0x20} becomes "00001020", and Packet uses the first 8 characters.
-            byte[] tmpAddr = Packet.HexNiblleToAsciiByte(hexAddress);
+            byte[] tmpAddr = Packet.HexNibbleToAsciiByte(hexAddress);
             
             byte[] tmpType = DataConversions.FactoryType.CreateType(type, lenRAW).setFieldType();
 
@@ -43,7 +43,7 @@ namespace PelviRen.Formating
         {
             bool startEndIsOk = m_packet.IsStartEnd();
             bool isCmd = m_packet.IsCommand(Formating.Packet.PacketType.Read);
-            bool chkIsOk = m_packet.checkCheksum();          
+            bool chkIsOk = m_packet.checkChecksum();          
 
             return startEndIsOk && isCmd && chkIsOk;
         }

@@ -31,7 +31,7 @@ namespace PelviRen.Formating
         {
             bool startEndIsOk = m_packet.IsStartEnd();
             bool isCmd = m_packet.IsCommand(Packet.PacketType.ReadResponse);
-            bool chkIsOk = m_packet.checkCheksum();
+            bool chkIsOk = m_packet.checkChecksum();
             bool lengthIsOk = isCmd && checkLengthOfData();
 
             return startEndIsOk && isCmd && chkIsOk && lengthIsOk;

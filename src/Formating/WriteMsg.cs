@@ -14,8 +14,8 @@ namespace PelviRen.Formating
 
         override public Packet.PacketType createWrite(byte[] hexAddress, Packet.DataType type, byte[] hexData)
         {
-            byte[] tmpAddr = Packet.HexNiblleToAsciiByte(hexAddress);
-            byte[] tmpData = Packet.HexNiblleToAsciiByte(hexData);
+            byte[] tmpAddr = Packet.HexNibbleToAsciiByte(hexAddress);
+            byte[] tmpData = Packet.HexNibbleToAsciiByte(hexData);
             // hexData.Length is the binary byte count, the same measure as strData.Length / 2 in
             // the string overload.
             byte[] tmpType = DataConversions.FactoryType.CreateType(type, hexData.Length).setFieldType();
@@ -27,7 +27,7 @@ namespace PelviRen.Formating
 
         override public Packet.PacketType createWrite(byte[] hexAddress, Packet.DataType type, String strData)
         {
-            byte[] tmpAddr = Packet.HexNiblleToAsciiByte(hexAddress);
+            byte[] tmpAddr = Packet.HexNibbleToAsciiByte(hexAddress);
             // Two hex characters per byte, so "0A1B" gives 2.
             int len = strData.Length/2;
             IfType fieldObject = FactoryType.CreateType(type, len);
@@ -44,14 +44,14 @@ namespace PelviRen.Formating
         /// </summary>
         public override bool IsOk()
         {
-            bool lenghtIsOk = checkLengthOfData();
+            bool lengthIsOk = checkLengthOfData();
             bool startEndIsOk = m_packet.IsStartEnd();
             bool isCmd = m_packet.IsCommand(Formating.Packet.PacketType.Write);          
-            bool chkIsOk = m_packet.checkCheksum();
+            bool chkIsOk = m_packet.checkChecksum();
 
 
 
-            return startEndIsOk && isCmd && chkIsOk && lenghtIsOk;
+            return startEndIsOk && isCmd && chkIsOk && lengthIsOk;
         }
     }
 }

@@ -31,7 +31,7 @@ namespace PelviRen.Formating
         {
             bool startEndIsOk = m_packet.IsStartEnd();
             bool isCmd = m_packet.IsCommand(Packet.PacketType.WriteResponse);
-            bool chkIsOk = m_packet.checkCheksum();
+            bool chkIsOk = m_packet.checkChecksum();
 
             return startEndIsOk && isCmd && chkIsOk;
         }

@@ -257,7 +257,7 @@ namespace PelviRen.Json
         /// Get all data in measurements strucutre to be saved in to database as json.
         /// </summary>
         /// <returns>Measurement struct.</returns>
-        public Measurement getJsonMeauserement()
+        public Measurement getJsonMeasurement()
         {
             Measurement measurement = new Measurement();
             bool found = false;

@@ -32,7 +32,7 @@ namespace PelviRen.UI
         private string filename = ConfigurationManager.AppSettings["Calibration_Data_Path"].ToString();
         public static ObservableCollection<Gui> guiList = new ObservableCollection<Gui>();
         private Rows selectedRow;
-        private Gui selectdGuiGroup;
+        private Gui selectedGuiGroup;
 
         private JsonCalibration jsonFileCal = new JsonCalibration();
 
@@ -114,7 +114,7 @@ namespace PelviRen.UI
         {
             foreach (Gui gui in guiList)
             {
-                selectdGuiGroup = gui;
+                selectedGuiGroup = gui;
                 foreach (Rows item in gui.group.rows)
                 {
                     if (item.send)
@@ -134,7 +134,7 @@ namespace PelviRen.UI
                 readWrite = "read";
                 foreach (var gui in guiList)
                 {
-                    selectdGuiGroup = gui;
+                    selectedGuiGroup = gui;
                     foreach (Rows item in gui.group.rows)
                     {
                         selectedRow = item;
@@ -155,7 +155,7 @@ namespace PelviRen.UI
                 readWrite = "write";
                 foreach (var gui in guiList)
                 {
-                    selectdGuiGroup = gui;
+                    selectedGuiGroup = gui;
                     foreach (Rows item in gui.group.rows)
                     {
                         selectedRow = item;
@@ -194,13 +194,13 @@ namespace PelviRen.UI
                         }
                         else
                         {
-                            MessageBox.Show("Data \"" + selectdGuiGroup.group.text + ":" + selectedRow.label + "\" is not in MIN/MAX range!", 
+                            MessageBox.Show("Data \"" + selectedGuiGroup.group.text + ":" + selectedRow.label + "\" is not in MIN/MAX range!", 
                                 "Info", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
                     }
                     else
                     {
-                        MessageBox.Show("Data \"" + selectdGuiGroup.group.text + ":" + selectedRow.label + "\" is not in correct format!", 
+                        MessageBox.Show("Data \"" + selectedGuiGroup.group.text + ":" + selectedRow.label + "\" is not in correct format!", 
                             "Info", MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                 }

@@ -324,7 +324,7 @@ namespace PelviRen.UI
                     // json
                     if (this.createJsonLogOfRecords)
                     {
-                        this.jsonLog.measuerements.Add(this.jsonFileRec.getJsonMeauserement());
+                        this.jsonLog.measuerements.Add(this.jsonFileRec.getJsonMeasurement());
                     }
 
                     // excel

@@ -75,7 +75,7 @@ namespace PelviRen.Tests
             script.Check_ValidateOn();
             script.Set_Color();
             string csv = script.getCsvString();
-            Measurement json = script.getJsonMeauserement();
+            Measurement json = script.getJsonMeasurement();
             script.Check_PassFail();
             return (csv, json, script.getExcelString());
         }

@@ -29,7 +29,7 @@ namespace PelviRen.UI.Prototype
         private string _calibDate = "";
 
         LANTELIN_TestModel _modelEarth;
-        LANTELIN_TestModel _modelVolatge;
+        LANTELIN_TestModel _modelVoltage;
 
         string _ordinalNumber;
 
@@ -65,10 +65,10 @@ namespace PelviRen.UI.Prototype
             var voltageModels = models.Where(k => k.FunctionCode == RecordTypes.FactoryRecordType.FuncType.LANTELIN_VOLTAGE).ToList();
             if (voltageModels.Count > 0)
             {
-                _modelVolatge = voltageModels.OrderByDescending(o => Convert.ToDateTime(o.DateTime, new CultureInfo("en-GB"))).FirstOrDefault();
+                _modelVoltage = voltageModels.OrderByDescending(o => Convert.ToDateTime(o.DateTime, new CultureInfo("en-GB"))).FirstOrDefault();
             }
 
-            // This must run after _modelEarth and _modelVolatge are chosen, because it reads only
+            // This must run after _modelEarth and _modelVoltage are chosen, because it reads only
             // those two records.
             FillProperties();
 
@@ -97,12 +97,12 @@ namespace PelviRen.UI.Prototype
                 }
             }
 
-            if (_modelVolatge != null)
+            if (_modelVoltage != null)
             {
                 // The latest voltage record must carry "U L-N", "Rotation" and "Freq" subresults,
                 // or FirstOrDefault returns null and reading Value throws.
-                var voltageLN = _modelVolatge.Subresults.Where(k => k.Name == "U L-N").FirstOrDefault().Value;
-                var voltageLN_rotation = _modelVolatge.Subresults.Where(k => k.Name == "Rotation").FirstOrDefault().Value;
+                var voltageLN = _modelVoltage.Subresults.Where(k => k.Name == "U L-N").FirstOrDefault().Value;
+                var voltageLN_rotation = _modelVoltage.Subresults.Where(k => k.Name == "Rotation").FirstOrDefault().Value;
 
                 // If the reading does not parse, both voltages stay null, while Freq and System
                 // are still filled.
@@ -124,8 +124,8 @@ namespace PelviRen.UI.Prototype
                     }
                 }
 
-                Freq = _modelVolatge.Subresults.Where(k => k.Name == "Freq").FirstOrDefault().Value;
-                System = _modelVolatge.System;
+                Freq = _modelVoltage.Subresults.Where(k => k.Name == "Freq").FirstOrDefault().Value;
+                System = _modelVoltage.System;
             }
         }
 
@@ -295,24 +295,24 @@ namespace PelviRen.UI.Prototype
         /// GroupBy keeps the order in which keys first appear and the original order inside each
         /// group, so rows follow the input order, not a sorted order.
         /// </summary>
-        private static List<List<LANTELIN_TestModel>> SortModels(ObservableCollection<LANTELIN_TestModel> demoModels)
+        private static List<List<LANTELIN_TestModel>> SortModels(ObservableCollection<LANTELIN_TestModel> testModels)
         {
             List<List<LANTELIN_TestModel>> sortedItemModels = new List<List<LANTELIN_TestModel>>();
-            List<IGrouping<string, LANTELIN_TestModel>> companyModels = demoModels.GroupBy(l => l.Customer).ToList();
+            List<IGrouping<string, LANTELIN_TestModel>> companyModels = testModels.GroupBy(l => l.Customer).ToList();
             foreach (var companyModel in companyModels)
             {
                 List<IGrouping<string, LANTELIN_TestModel>> locationModels = companyModel.GroupBy(l => l.Location).ToList();
                 foreach (var locationModel in locationModels)
                 {
-                    List<IGrouping<string, LANTELIN_TestModel>> tunrOrderModels = locationModel.GroupBy(l => l.Toid).ToList();
-                    foreach (var toidModel in tunrOrderModels)
+                    List<IGrouping<string, LANTELIN_TestModel>> toidModels = locationModel.GroupBy(l => l.Toid).ToList();
+                    foreach (var toidModel in toidModels)
                     {
-                        List<LANTELIN_TestModel> moduels = new List<LANTELIN_TestModel>();
+                        List<LANTELIN_TestModel> models = new List<LANTELIN_TestModel>();
                         foreach (var testModel in toidModel)
                         {
-                            moduels.Add(testModel);
+                            models.Add(testModel);
                         }
-                        sortedItemModels.Add(moduels);
+                        sortedItemModels.Add(models);
                     }
                 }
             }
