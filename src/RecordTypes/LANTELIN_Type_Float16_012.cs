@@ -25,38 +25,38 @@ namespace PelviRen.RecordTypes {
             byte dPimask = 0x1f;
             decPointInt = (uint)decPoint & dPimask;
 
-            uint minus = 0;
-            byte minmask = 0x80;
-            minus = ((uint)decPoint & minmask) >> 7;
+            uint limit_flag = 0;
+            byte limitmask = 0x80;
+            limit_flag = ((uint)decPoint & limitmask) >> 7;
 
             string decOper = "NA";
 
-            int maskEntry = 0;
+            int divisor = 0;
             int decEntry = 0;
             // The scale code maps in reverse: 3 means /10 with one decimal, 1 means /1000 with
             // three.
             if (decPointInt == 3) {
-                maskEntry = 10;
+                divisor = 10;
                 decEntry = 1;
             } else if (decPointInt == 2) {
-                maskEntry = 100;
+                divisor = 100;
                 decEntry = 2;
             } else if (decPointInt == 1) {
-                maskEntry = 1000;
+                divisor = 1000;
                 decEntry = 3;
             } else if (decPointInt == 0) {
                 // A code of 4 or more leaves the divisor at zero, so the division yields infinity
                 // or NaN.
-                maskEntry = 1;
+                divisor = 1;
             }
 
-            if (minus == 1)
+            if (limit_flag == 1)
                 decOper = ">";
-            else if (minus == 0)
+            else if (limit_flag == 0)
                 decOper = "";
 
             // Example: 1234 with code 2 gives 12.34; with code 0 it gives "1234".
-            float floatVal = (float)value / (float)maskEntry;
+            float floatVal = (float)value / (float)divisor;
             if (decPointInt < 1) {
                 int intVal = (int)floatVal;
                 return decOper + intVal.ToString();

@@ -19,11 +19,11 @@ namespace PelviRen.RecordTypes {
             uint decPointInt = 0;
             byte dPimask = 0x1f;
             decPointInt = (uint)decPoint & dPimask;
-            int maskEntry = 1;
+            int divisor = 1;
             // Scale code is up to 31; above 9 the int divisor overflows and wraps.
             for (int i = 0; i < decPointInt; i++)
-                maskEntry *= 10;
-            float floatVal = (float)value / (float)maskEntry;
+                divisor *= 10;
+            float floatVal = (float)value / (float)divisor;
             if (decPointInt < 1) {
                 int intVal = (int)floatVal;
                 return intVal.ToString();

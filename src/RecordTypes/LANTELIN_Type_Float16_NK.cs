@@ -19,9 +19,9 @@ namespace PelviRen.RecordTypes {
             byte dPimask = 0x1f;
             decPointInt = (uint)decPoint & dPimask;
 
-            uint minus = 0;
-            byte minmask = 0x80;
-            minus = ((uint)decPoint & minmask) >> 7;
+            uint limit_flag = 0;
+            byte limitmask = 0x80;
+            limit_flag = ((uint)decPoint & limitmask) >> 7;
 
             string decOper = "NA";
 
@@ -29,33 +29,33 @@ namespace PelviRen.RecordTypes {
             byte denomOpermask = 0x20;
             denomOper = ((uint)decPoint & denomOpermask) >> 5;
 
-            string minus_string = "NA";
+            string denom_string = "NA";
 
-            if (minus == 1)
+            if (limit_flag == 1)
                 decOper = ">";
-            else if (minus == 0)
+            else if (limit_flag == 0)
                 decOper = "";
 
             if (denomOper == 1)
-                minus_string = "k";
+                denom_string = "k";
             else if (denomOper == 0)
-                minus_string = "";
+                denom_string = "";
 
-            int maskEntry = 1;
+            int divisor = 1;
             // Counts above 9 overflow the int divisor.
             for (int i = 0; i < decPointInt; i++) {
-                maskEntry *= 10;
+                divisor *= 10;
             }
 
-            float floatVal = (float)value / (float)maskEntry;
+            float floatVal = (float)value / (float)divisor;
             // Zero decimals print an integer, so 1500 with the k bit gives "1500k".
             if (decPointInt < 1) {
                 int intVal = (int)floatVal;
-                return decOper + intVal.ToString() + minus_string;
+                return decOper + intVal.ToString() + denom_string;
             }
 
             // Example: 1234 with flags 0x82 gives ">12.34".
-            return decOper + floatVal.ToString("F" + decPointInt.ToString()) + minus_string;
+            return decOper + floatVal.ToString("F" + decPointInt.ToString()) + denom_string;
         }
 
     	public int len = 3;

@@ -20,23 +20,23 @@ namespace PelviRen.RecordTypes {
 
             string decOper = "NA";
 
-            string minus_string = "NA";
+            string denom_string = "NA";
             decOper = "";
-            minus_string = "";
+            denom_string = "";
 
-            int maskEntry = 1;
+            int divisor = 1;
             // The decimal count is forced to 1 whatever the flags say, so 123 always shows as
             // "12.3".
             decPointInt = 1;
             for (int i = 0; i < decPointInt; i++)
-                maskEntry *= 10;
+                divisor *= 10;
             
-            float floatVal = (float) value / (float) maskEntry;
+            float floatVal = (float) value / (float) divisor;
             // Results of 9.9 or more gain a ">" prefix, so 99 becomes ">9.9".
             if (floatVal >= 9.9f)
                 decOper = ">";
 
-            return decOper + floatVal.ToString("F" + decPointInt.ToString()) + minus_string;
+            return decOper + floatVal.ToString("F" + decPointInt.ToString()) + denom_string;
         }
 
     	public int len = 3;

@@ -20,12 +20,12 @@ namespace PelviRen.RecordTypes {
             byte dPimask = 0x03;
             decPointInt = (uint)decPoint & dPimask;
 
-            uint minus = 0;
-            byte minmask = 0x80;
-            minus = ((uint)decPoint & minmask) >> 7;
+            uint limit_flag = 0;
+            byte limitmask = 0x80;
+            limit_flag = ((uint)decPoint & limitmask) >> 7;
 
             string decOper = "NA";
-            string minus_string = "NA";
+            string denom_string = "NA";
             byte denomOpermask = 0x60;
             uint denomOper = ((uint) decPoint & denomOpermask) >> 5;
 
@@ -34,24 +34,24 @@ namespace PelviRen.RecordTypes {
             for (int i = 0; i < decPointInt; i++)
                 denomInt *= 10;
 
-            if (minus == 1)
+            if (limit_flag == 1)
                 decOper = ">";
-            else if (minus == 0)
+            else if (limit_flag == 0)
                 decOper = "";
 
             // Field values 2 and 3 append "k" and "M". Value 1 appends the literal "no unit
             // prefix", and 0 appends nothing.
             if (denomOper == 1)
-                minus_string = "no unit prefix";
+                denom_string = "no unit prefix";
             else if (denomOper == 2)
-                minus_string = "k";
+                denom_string = "k";
             else if (denomOper == 3)
-                minus_string = "M";
+                denom_string = "M";
             else
-                minus_string = "";
+                denom_string = "";
             
             float floatVal = (float)value / (float)denomInt;
-            return decOper + floatVal.ToString("F" + decPointInt.ToString()) + minus_string;
+            return decOper + floatVal.ToString("F" + decPointInt.ToString()) + denom_string;
     	}
 
     	public int len = 3;
