@@ -30,7 +30,7 @@ namespace PelviRen.Json
             {
                 foreach (Section section in structure.section)
                 {
-                    validator += (int)section.bit_length;
+                    validator += section.bit_length;
                 }
             }
 

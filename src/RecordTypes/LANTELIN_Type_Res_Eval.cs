@@ -24,7 +24,7 @@ namespace PelviRen.RecordTypes {
         public string ToStringRealData(byte[] data, int position, string min, string max) {
             byte value = data[position];
 
-            byte bits = (byte) Convert.ToByte(min);
+            byte bits = Convert.ToByte(min);
 
             // Example: byte 0xB4 with min "4" gives 0xB >> 0 ... (0xB4 >> 4) & 3 = 3, which is
             // VALIDOK.
