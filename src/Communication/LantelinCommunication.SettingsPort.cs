@@ -7,10 +7,6 @@ using System.Windows.Threading;
 
 namespace PelviRen.Communication
 {
-    /// <summary>
-    /// Single shared instance holding the open port and the state of the last exchange (request
-    /// type, sender, receiver); the UI reaches it only through Instance.
-    /// </summary>
     public partial class LantelinCommunication
     {
         SerialPort Port { get; set; }

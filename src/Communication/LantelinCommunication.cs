@@ -9,6 +9,10 @@ using static PelviRen.Formating.Packet;
 
 namespace PelviRen.Communication
 {
+    /// <summary>
+    /// Single shared instance holding the open port and the state of the last exchange (request
+    /// type, sender, receiver); the UI reaches it only through Instance.
+    /// </summary>
     public sealed partial class LantelinCommunication
     {
         public SerialPort pat_port;
